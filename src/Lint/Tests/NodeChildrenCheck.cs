@@ -1,0 +1,40 @@
+using System.Xml;
+using System.Xml.XPath;
+using System.Collections.Generic;
+
+namespace Elratix.Aps.Tools.Lint.Tests
+{
+    public class NodeChildrenCheck : NodeSetTextNotEmptyCheck
+    {
+        private readonly List<NodeSetTextNotEmptyCheck> _childrenChecks
+            = new List<NodeSetTextNotEmptyCheck>();
+        
+        public NodeChildrenCheck(ValidationContext context) : base(context)
+        { }
+        
+        public List<NodeSetTextNotEmptyCheck> ChildrenChecks {
+            get { return _childrenChecks; }
+        }
+
+        /// <summary>
+        /// The node argument is ignored. Children run against the whole document, under the parent
+        /// XPath.
+        /// </summary>
+        protected override void CheckNode(System.Xml.XPath.XPathNavigator node)
+        {
+            InitializeChildChecks();
+            foreach (NodeSetTextNotEmptyCheck check in _childrenChecks) {
+                check.Run();
+            }
+        }
+        private void InitializeChildChecks()
+        {
+            foreach (NodeSetTextNotEmptyCheck check in _childrenChecks) {
+                // Prefixes each child XPath with the parent path. This mutates the children, so
+                // the prefix is added again each time a matching node is checked or Run is called
+                // again.
+                check.Xpath2Check = string.Format("{0}/{1}", Xpath2Check, check.Xpath2Check);
+            }
+        }
+    }
+}
