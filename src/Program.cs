@@ -6,6 +6,7 @@ using System.Xml;
 using CommandLine.OptParse;
 using log4net;
 using log4net.Core;
+using Elratix.Aps.Tools.Lint;
 
 namespace Elratix.Aps.Tools
 {

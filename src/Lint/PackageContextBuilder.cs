@@ -1,7 +1,6 @@
 using System.IO;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
-using Elratix.Aps.Tools.Lint.Utils;
 using Elratix.Aps.Tools.Lint.Tests;
 using Elratix.Aps.Tools.Lint.Report;
 

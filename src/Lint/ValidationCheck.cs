@@ -1,7 +1,5 @@
 using log4net;
 
-using Elratix.Aps.Tools.Lint.Utils;
-
 namespace Elratix.Aps.Tools.Lint
 {
 	/// <summary>

@@ -35,7 +35,7 @@ namespace Elratix.Aps.Tools.Lint.Constraints
 			return Uri.TryCreate(uri, uriKind, out u);
 		}
 
-		public override void WriteDescriptionTo(NUnit.Framework.MessageWriter writer)
+		public override void WriteDescriptionTo(MessageWriter writer)
 		{
 			throw new NotSupportedException();
 		}
@@ -93,7 +93,7 @@ namespace Elratix.Aps.Tools.Lint.Constraints
 
 		#region IConstraint Members
 
-		public override void WriteDescriptionTo(NUnit.Framework.MessageWriter writer)
+		public override void WriteDescriptionTo(MessageWriter writer)
 		{
 			XmlNode node = (XmlNode)actual;
 			writer.WritePredicate(string.Format("\"{0}\" node has children", node.Name));
@@ -102,7 +102,7 @@ namespace Elratix.Aps.Tools.Lint.Constraints
 
 		#endregion
 
-		public override void WriteActualValueTo(NUnit.Framework.MessageWriter writer)
+		public override void WriteActualValueTo(MessageWriter writer)
 		{
 			XmlNode node = (XmlNode)actual;
 			string[] children = new String[node.ChildNodes.Count];

@@ -3,7 +3,6 @@ namespace Elratix.Aps.Tools.Lint.Tests {
 	using System.Reflection;
 	using System.Xml;
 	using System.Xml.XPath;
-	using Utils;
 
 	/// <summary>
 	/// Validation check suite for category configurations

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.XPath;
-using Elratix.Aps.Tools.Lint.Logging;
 
 namespace Elratix.Aps.Tools.Lint.Tests
 {

@@ -5,8 +5,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.XPath;
-using Elratix.Aps.Tools.Lint.Logging;
-using Elratix.Aps.Tools.Lint.Util;
 
 namespace Elratix.Aps.Tools.Lint.Tests
 {

@@ -8,7 +8,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
     /// Validates the default-value of a service setting against its declared type, and for numeric
     /// types against its min and max.
     /// </summary>
-    public class ServiceSettingsCheckBase : XmlCheckBase
+    public abstract class ServiceSettingsCheckBase : XmlCheckBase
     {
         public ServiceSettingsCheckBase(ValidationContext context) : base(context)
         {

@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.XPath;
-using Elratix.Aps.Tools.Lint.Logging;
 
 namespace Elratix.Aps.Tools.Lint.Tests.v1_0
 {

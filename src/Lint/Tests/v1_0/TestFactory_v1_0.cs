@@ -1,5 +1,4 @@
 using System;
-using Elratix.Aps.Tools.Lint.Common;
 using System.Drawing;
 using Elratix.Aps.Tools.Lint.Tests;
 

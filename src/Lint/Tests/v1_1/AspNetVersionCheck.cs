@@ -9,7 +9,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 	/// </summary>
 	public class AspNetVersionCheck : NodePresentCheck
 	{
-		public AspNetVersionCheck(Common.ValidationContext context)
+		public AspNetVersionCheck(ValidationContext context)
 			: base(context)
 		{ }
 
@@ -38,7 +38,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 					it.MoveNext();
 				XPathNavigator duplicate = it.Current;
 				System.Xml.IXmlLineInfo lineInfo = duplicate as IXmlLineInfo;
-				LogMessage(Common.ValidationMessage.DuplicatedDeclaration(CutDefaultPrefix(ELEMENT_TO_CHECK), lineInfo, GetElementXPath(duplicate)));
+				LogMessage(ValidationMessage.DuplicatedDeclaration(CutDefaultPrefix(ELEMENT_TO_CHECK), lineInfo, GetElementXPath(duplicate)));
 				return;
 			}
 			else if (it.Count == 0)
@@ -57,7 +57,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 					else
 					{
 						LogMessage(
-							Common.ValidationMessage.MissingElement(
+							ValidationMessage.MissingElement(
 								CutDefaultPrefix(ELEMENT_TO_CHECK),
 								TheRuleStatement, lineInfo, GetElementXPath(refNode))
 						);
@@ -89,7 +89,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 					{
 						refIt.MoveNext();
 						IXmlLineInfo lineInfo = refIt.Current as IXmlLineInfo;
-						LogMessage(Common.ValidationMessage.DuplicatedDeclaration(
+						LogMessage(ValidationMessage.DuplicatedDeclaration(
 							CutDefaultPrefix("sa:requirements/sa:choice/sa:requirements"), lineInfo, GetElementXPath(refIt.Current)));
 						retVal = false;
 					}

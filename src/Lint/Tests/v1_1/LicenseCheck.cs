@@ -1,6 +1,5 @@
 using System.Xml.XPath;
 using System.Xml.Resolvers;
-using Elratix.Aps.Tools.Lint.Common;
 
 namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 {

@@ -6,7 +6,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 {
 	public class LocalizationCheck : XmlCheckBase
 	{
-		public LocalizationCheck(Common.ValidationContext context)
+		public LocalizationCheck(ValidationContext context)
 			: base(context)
 		{ }
 
@@ -28,7 +28,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 				if (localizedNode == null)
 				{
 					IXmlLineInfo lineInfo = node.Value as IXmlLineInfo;
-					LogMessage(Common.ValidationMessage.MissedLanguageNeutralElement(node.Key, TheRuleStatement, lineInfo, GetElementXPath(node.Value)));
+					LogMessage(ValidationMessage.MissedLanguageNeutralElement(node.Key, TheRuleStatement, lineInfo, GetElementXPath(node.Value)));
 				}
 			}
 		}

@@ -2,7 +2,6 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1 {
 	using System.Collections.Generic;
 	using System.Xml;
 	using System.Xml.XPath;
-	using Utils;
 
 	/// <summary>
 	/// The check class for obsolete metadata element validation

@@ -9,7 +9,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 	/// </summary>
 	public class PhpVersionCheck : NodePresentCheck
 	{
-		public PhpVersionCheck(Common.ValidationContext context)
+		public PhpVersionCheck(ValidationContext context)
 			: base(context)
 		{ }
 
@@ -74,7 +74,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 					it.MoveNext();
 				XPathNavigator duplicate = it.Current;
 				System.Xml.IXmlLineInfo lineInfo = duplicate as IXmlLineInfo;
-				LogMessage(Common.ValidationMessage.DuplicatedDeclaration(CutDefaultPrefix(ELEMENT_TO_CHECK), lineInfo, GetElementXPath(duplicate)));
+				LogMessage(ValidationMessage.DuplicatedDeclaration(CutDefaultPrefix(ELEMENT_TO_CHECK), lineInfo, GetElementXPath(duplicate)));
                 return;
 			}			
 			else if (!IsPhpVersionInChoices(node))
@@ -89,7 +89,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 				else
 				{
 					LogMessage(
-						Common.ValidationMessage.MissingElement(
+						ValidationMessage.MissingElement(
 							CutDefaultPrefix(ELEMENT_TO_CHECK),
 							TheRuleStatement, lineInfo, GetElementXPath(refNode))
 					);
@@ -103,7 +103,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 			if (!node.MoveToAttribute(ATTRIBUTE_TO_CHECK, string.Empty))
 			{
 				LogMessage(
-					Common.ValidationMessage.MissingAttribute(
+					ValidationMessage.MissingAttribute(
 						ATTRIBUTE_TO_CHECK, GetFullPath(node),
 						TheRuleStatement, lineInfo, GetElementXPath(node))
 				);
@@ -118,7 +118,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 				if (string.IsNullOrEmpty(value))
 				{
 					LogMessage(
-					Common.ValidationMessage.EmptyAttribute(
+					ValidationMessage.EmptyAttribute(
 						ATTRIBUTE_TO_CHECK, GetFullPath(node),
 						TheRuleStatement, lineInfo, GetElementXPath(node))
 					);
@@ -152,7 +152,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 					{
 						refIt.MoveNext();
 						IXmlLineInfo lineInfo = refIt.Current as IXmlLineInfo;
-						LogMessage(Common.ValidationMessage.DuplicatedDeclaration(
+						LogMessage(ValidationMessage.DuplicatedDeclaration(
 							CutDefaultPrefix("sa:requirements/sa:choice/sa:requirements"), lineInfo, GetElementXPath(refIt.Current)));
 						retVal = false;
 					}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Resolvers;
-using Elratix.Aps.Tools.Lint.Common;
 using System.Reflection;
 using System.IO;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Resolvers;
-using Elratix.Aps.Tools.Lint.Common;
 
 namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 {

@@ -3,7 +3,6 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1 {
 	using System.Xml;
 	using System.Xml.Schema;
 	using System.Xml.XPath;
-	using Utils;
 
 	/// <summary>
 	/// Validation check for settings

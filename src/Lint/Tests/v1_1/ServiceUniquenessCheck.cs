@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using Elratix.Aps.Tools.Lint.Common;
 using System.Xml.XPath;
 using System.Xml.Resolvers;
 using System.Collections;

@@ -4,7 +4,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 {
 	internal class UrlMappingCheck : UrlMappingCheckBase
 	{
-		public UrlMappingCheck(Common.ValidationContext context)
+		public UrlMappingCheck(ValidationContext context)
 			: base(context)
 		{ }
 

@@ -1,4 +1,3 @@
-using Elratix.Aps.Tools.Lint.Common;
 using System.Xml.XPath;
 using System.Xml.Resolvers;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Xml;
 using System.Xml.XPath;
 using System.Xml.Resolvers;
-using Elratix.Aps.Tools.Lint.Common;
 using Elratix.Aps.Tools.Lint.Tests.v1_1;
 
 namespace Elratix.Aps.Tools.Lint.Tests.v1_2

@@ -1,5 +1,4 @@
 using System.Xml.XPath;
-using Elratix.Aps.Tools.Lint.Common;
 
 namespace Elratix.Aps.Tools.Lint.Tests.v1_2
 {

@@ -2,8 +2,6 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
     using System;
     using System.Drawing;
     using System.Xml.XPath;
-    using Utils;
-    using Utils.Diagnostics;
     using v1_0;
 
     #region Class TestFactory_v1_2

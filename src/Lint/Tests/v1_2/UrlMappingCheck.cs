@@ -1,7 +1,6 @@
 namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
 	using System.Xml;
 	using System.Xml.XPath;
-	using Utils;
 
 	/// <summary>
 	/// Format 1.2 version of the URL mapping check. It adds a rule that forbids using site-root and
