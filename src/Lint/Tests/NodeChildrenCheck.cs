@@ -16,12 +16,16 @@ namespace Elratix.Aps.Tools.Lint.Tests
             get { return _childrenChecks; }
         }
 
+        private bool _childrenChecked;
+
         /// <summary>
         /// The node argument is ignored. Children run against the whole document, under the parent
-        /// XPath.
+        /// XPath, so they are set up and run once, for the first matched node.
         /// </summary>
         protected override void CheckNode(System.Xml.XPath.XPathNavigator node)
         {
+            if (_childrenChecked) { return; }
+            _childrenChecked = true;
             InitializeChildChecks();
             foreach (NodeSetTextNotEmptyCheck check in _childrenChecks) {
                 check.Run();
@@ -30,9 +34,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
         private void InitializeChildChecks()
         {
             foreach (NodeSetTextNotEmptyCheck check in _childrenChecks) {
-                // Prefixes each child XPath with the parent path. This mutates the children, so
-                // the prefix is added again each time a matching node is checked or Run is called
-                // again.
+                // Prefixes each child XPath with the parent path.
                 check.Xpath2Check = string.Format("{0}/{1}", Xpath2Check, check.Xpath2Check);
             }
         }

@@ -109,10 +109,8 @@ namespace Elratix.Aps.Tools.Lint.Tests
             long? min = null;
             long? max = null;
             long? defaultValue = null;
-            // Attributes are walked from the second one on, because MoveToNextAttribute is called
-            // before the first is read.
-            navigator.MoveToFirstAttribute();
-            while (navigator.MoveToNextAttribute())
+            // Every attribute is walked, the first one included.
+            for (bool more = navigator.MoveToFirstAttribute(); more; more = navigator.MoveToNextAttribute())
             {
                 string name = navigator.Name, value = navigator.Value;
                 try
@@ -161,8 +159,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
             double? min = null;
             double? max = null;
             double? defaultValue = null;
-            navigator.MoveToFirstAttribute();
-            while (navigator.MoveToNextAttribute())
+            for (bool more = navigator.MoveToFirstAttribute(); more; more = navigator.MoveToNextAttribute())
             {
                 string name = navigator.Name, value = navigator.Value;
                 try

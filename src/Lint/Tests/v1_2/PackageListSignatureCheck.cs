@@ -74,9 +74,8 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
                 return null;
 
             string certSource = certificateNode.InnerXml;
-            // The element text goes to the constructor as ASCII bytes, which it accepts as
-            // base64-encoded certificate data.
-            byte[] decodedCert = new ASCIIEncoding().GetBytes(certSource);
+            // The element text is the base64 encoding of the DER certificate.
+            byte[] decodedCert = System.Convert.FromBase64String(certSource);
             
             X509Certificate2 result = new X509Certificate2(decodedCert);
             return result;

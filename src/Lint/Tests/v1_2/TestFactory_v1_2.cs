@@ -339,6 +339,21 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
 
             container.Children.Add(suportLinkNodePresence);
 
+            container.Children.Add(new BackupScriptCheck(Context) {
+                Criteria = new ValidationCriteria("4.5.5", "Backups", ValidationLevel.Gold)
+            });
+
+            container.Children.Add(new ResourceScriptCheck(Context) {
+                Criteria = new ValidationCriteria("4.5.6", "Monitoring", ValidationLevel.Gold)
+            });
+
+            // Like the content check, the signature check needs the file list of an archive.
+            if(Context.CheckFileList) {
+                container.Children.Add(new PackageListSignatureCheck(Context, PackageListContainer) {
+                    Criteria = new ValidationCriteria("4.1.6", "Signature", ValidationLevel.Gold)
+                });
+            }
+
             return container;
         }
 
