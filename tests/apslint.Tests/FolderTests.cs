@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using Xunit;
 
@@ -28,12 +29,16 @@ namespace Elratix.Aps.Tools.Tests
 		}
 
 		[Fact]
-		public void MetaFileRelativeToFolder()
+		public void MetaFileRelativeToFolderOrAbsolute()
 		{
-			Result result = Run("-m", "APP-META.xml", Package());
+			string root = Package();
 
-			Assert.Equal(0, result.Code);
-			Assert.Contains("Package is suitable for the Gold certification.", result.Output);
+			Result relative = Run("-m", "APP-META.xml", root);
+			Result absolute = Run("--meta", Path.Combine(root, "APP-META.xml"), root);
+
+			Assert.Equal(0, relative.Code);
+			Assert.Contains("Package is suitable for the Gold certification.", relative.Output);
+			Assert.Equal(0, absolute.Code);
 		}
 	}
 }
