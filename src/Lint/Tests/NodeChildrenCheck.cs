@@ -8,6 +8,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
     {
         private readonly List<NodeSetTextNotEmptyCheck> _childrenChecks
             = new List<NodeSetTextNotEmptyCheck>();
+        private bool _childrenChecked;
         
         public NodeChildrenCheck(ValidationContext context) : base(context)
         { }
@@ -15,8 +16,6 @@ namespace Elratix.Aps.Tools.Lint.Tests
         public List<NodeSetTextNotEmptyCheck> ChildrenChecks {
             get { return _childrenChecks; }
         }
-
-        private bool _childrenChecked;
 
         /// <summary>
         /// The node argument is ignored. Children run against the whole document, under the parent
