@@ -1,6 +1,6 @@
+using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
-using System.Text;
 using System.Xml;
 using System.Xml.XPath;
 
@@ -75,7 +75,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
 
             string certSource = certificateNode.InnerXml;
             // The element text is the base64 encoding of the DER certificate.
-            byte[] decodedCert = System.Convert.FromBase64String(certSource);
+            byte[] decodedCert = Convert.FromBase64String(certSource);
             
             X509Certificate2 result = new X509Certificate2(decodedCert);
             return result;
