@@ -42,27 +42,35 @@ namespace Elratix.Aps.Tools.Lint
 			_context.ZipFile = OpenZipArchive(pkgFile);
 			_context.Storage = new ZipFileContentStorage(_context.ZipFile);
 			
-			ValidateZipEntegrity();
-			ValidateZipFileSystem();
-			// Both reads below fetch the metadata entry, so it must be known to exist with the
-			// exact name.
-			CheckAppMetaExists();
+			// The caller disposes the context it gets back; on a failure here the archive is
+			// closed before the exception leaves.
+			PackageFormatVersion version;
+			try {
+				ValidateZipEntegrity();
+				ValidateZipFileSystem();
+				// Both reads below fetch the metadata entry, so it must be known to exist with the
+				// exact name.
+				CheckAppMetaExists();
 
-			ZipEntry metaZip = _context.ZipFile.GetEntry(APP_META_FILE);
-			using (var input = _context.ZipFile.GetInputStream(metaZip))
-			{
-				_context.MetaInfo = ReadMetaInfo(input, APP_META_FILE);
-			}
+				ZipEntry metaZip = _context.ZipFile.GetEntry(APP_META_FILE);
+				using (var input = _context.ZipFile.GetInputStream(metaZip))
+				{
+					_context.MetaInfo = ReadMetaInfo(input, APP_META_FILE);
+				}
 
-			// A fresh input stream is opened because the first read has used up the previous one.
-			using (var input = _context.ZipFile.GetInputStream(metaZip))
-			{
-				_context.SetMetaInfo(ReadAppMetaInfo(input, APP_META_FILE));
-			}
+				// A fresh input stream is opened because the first read has used up the previous one.
+				using (var input = _context.ZipFile.GetInputStream(metaZip))
+				{
+					_context.SetMetaInfo(ReadAppMetaInfo(input, APP_META_FILE));
+				}
 			
-			Logger.Debug("Detecting package format version...");
-			PackageFormatVersion version = DetectFormatVersion(_context.MetaInfo);
-			Logger.InfoFormat("Package format version - {0}", version);
+				Logger.Debug("Detecting package format version...");
+				version = DetectFormatVersion(_context.MetaInfo);
+				Logger.InfoFormat("Package format version - {0}", version);
+			} catch {
+				_context.Dispose();
+				throw;
+			}
 			
 			// The version is stored on the context only after detection succeeds, so a failed
 			// detection leaves it unset.

@@ -238,7 +238,8 @@ namespace Elratix.Aps.Tools.Lint
 		{
 			if (string.IsNullOrEmpty(name))
 				throw new ArgumentNullException("name", "Argument is null or empty.");
-			string dirName = name;
+			// A trailing slash, as the enumerator reports directories, is dropped before comparing.
+			string dirName = name.TrimEnd('/');
 			dirName = dirName.Replace('/', Path.DirectorySeparatorChar);
 			int stripLen = _packageRootDir.Length;
 			// The whole tree is scanned on every call, so the cost grows with package size.
@@ -281,7 +282,7 @@ namespace Elratix.Aps.Tools.Lint
 			}
 			if (!Directory.Exists(_packageRootDir))
 			{
-				throw new LintException(string.Format("Directory '" + _packageRootDir + "' does not exist."));
+				throw new LintException(string.Format("Directory '{0}' does not exist.", _packageRootDir));
 			}
 		}
 

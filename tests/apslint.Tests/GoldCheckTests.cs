@@ -1,13 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
+using Elratix.Aps.Tools.Lint;
+using Elratix.Aps.Tools.Lint.Tests;
 using Xunit;
 
 namespace Elratix.Aps.Tools.Tests
 {
 	/// <summary>
-	/// The 1.2 scripts and signature checks, and the child checks run under more than one parent.
+	/// The 1.2 scripts and signature checks, and the child checks run under more than one parent
+	/// or more than once.
 	/// </summary>
 	public class GoldCheckTests : PackageTest
 	{
@@ -69,6 +74,35 @@ namespace Elratix.Aps.Tools.Tests
 			Assert.Equal(0, twoRedirects.Code);
 			Assert.Contains("Package is suitable for the Gold certification.", twoRedirects.Output);
 			Assert.Contains("Package is suitable for the Gold certification.", twoServices.Output);
+		}
+
+		[Fact]
+		public void ChildChecksRunAgain()
+		{
+			string folder = Folder("empty-summary", Files(Meta12.Replace("<summary>Main service.</summary>", "<summary/>")));
+			TextWriter console = Console.Out;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			try
+			{
+				using (ValidationContext context = new FileSystemContextBuilder(folder, Path.Combine(folder, "APP-META.xml")).BuildContext())
+				{
+					var check = new NodeChildrenCheck(context)
+					{
+						Xpath2Check = "/sa:application/sa:service",
+						ChildrenChecks = {new NodeSetTextNotEmptyCheck(context) {Xpath2Check = "sa:presentation/sa:summary"}}
+					};
+					check.Run();
+					check.Run();
+				}
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+
+			Assert.Equal(2, Regex.Matches(output.ToString(), "Error aps021: Element /application/service/presentation/summary").Count);
+			Assert.DoesNotContain("aps020", output.ToString());
 		}
 	}
 }

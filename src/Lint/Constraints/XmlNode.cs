@@ -95,8 +95,9 @@ namespace Elratix.Aps.Tools.Lint.Constraints
 
 		public override void WriteDescriptionTo(MessageWriter writer)
 		{
-			XmlNode node = (XmlNode)actual;
-			writer.WritePredicate(string.Format("\"{0}\" node has children", node.Name));
+			// Matches takes a null or non-node value too, so the description can't count on a node.
+			XmlNode node = actual as XmlNode;
+			writer.WritePredicate(string.Format("\"{0}\" node has children", node != null ? node.Name : actual));
 			writer.WriteExpectedValue(childName);
 		}
 
@@ -104,7 +105,12 @@ namespace Elratix.Aps.Tools.Lint.Constraints
 
 		public override void WriteActualValueTo(MessageWriter writer)
 		{
-			XmlNode node = (XmlNode)actual;
+			XmlNode node = actual as XmlNode;
+			if (node == null)
+			{
+				base.WriteActualValueTo(writer);
+				return;
+			}
 			string[] children = new String[node.ChildNodes.Count];
 			for (int i = 0; i < children.Length; i++ )
 			{

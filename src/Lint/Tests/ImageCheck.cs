@@ -132,9 +132,13 @@ namespace Elratix.Aps.Tools.Lint.Tests
 		private void CheckSize(string fileName, XPathNavigator sourceXmlNode)
 		{
 			Image image = null;
+			// The image reads from the stream while it lives and leaves it open, so both are
+			// released at the end.
+			Stream input = null;
 			try
 			{
-				image = Image.FromStream(Context.Storage.GetFileInputStream(fileName));
+				input = Context.Storage.GetFileInputStream(fileName);
+				image = Image.FromStream(input);
 				// Only one constraint is applied: full size first, then height, then width; a
 				// width is ignored whenever a height is set.
 				if (ExpectedSize != Size.Empty)
@@ -158,6 +162,8 @@ namespace Elratix.Aps.Tools.Lint.Tests
 			{
 				if( image != null )
 					image.Dispose();
+				if( input != null )
+					input.Close();
 			}
 		}
 

@@ -8,6 +8,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
     {
         private readonly List<NodeSetTextNotEmptyCheck> _childrenChecks
             = new List<NodeSetTextNotEmptyCheck>();
+        private bool _childrenInitialized;
         private bool _childrenChecked;
         
         public NodeChildrenCheck(ValidationContext context) : base(context)
@@ -17,9 +18,15 @@ namespace Elratix.Aps.Tools.Lint.Tests
             get { return _childrenChecks; }
         }
 
+        public override void Run()
+        {
+            _childrenChecked = false;
+            base.Run();
+        }
+
         /// <summary>
         /// The node argument is ignored. Children run against the whole document, under the parent
-        /// XPath, so they are set up and run once, for the first matched node.
+        /// XPath, so they run once a Run, for the first matched node.
         /// </summary>
         protected override void CheckNode(System.Xml.XPath.XPathNavigator node)
         {
@@ -32,6 +39,9 @@ namespace Elratix.Aps.Tools.Lint.Tests
         }
         private void InitializeChildChecks()
         {
+            // The children keep their prefixed XPaths, so the prefix is added once.
+            if (_childrenInitialized) { return; }
+            _childrenInitialized = true;
             foreach (NodeSetTextNotEmptyCheck check in _childrenChecks) {
                 // Prefixes each child XPath with the parent path.
                 check.Xpath2Check = string.Format("{0}/{1}", Xpath2Check, check.Xpath2Check);

@@ -67,13 +67,26 @@ namespace Elratix.Aps.Tools.Lint.Tests
 			for(int index=0; index<nodes.Length;index++)
 			{
 				string node = nodes[index];
-				string[] parts = node.Split(new char[]{':'});
+				string[] parts = node.Split(new char[]{':'}, 2);
 				if( parts.Length > 1 && parts[0].Equals("sa") ) {
 					nodes[index] = parts[1];
 				}
 			}			
 			
 			return string.Join("/", nodes);
+		}
+		
+		/// <summary>
+		/// Quotes a value as an XPath string literal; a value holding both quote marks is joined
+		/// with concat().
+		/// </summary>
+		protected static string XPathLiteral(string value)
+		{
+			if (value.IndexOf('\'') < 0)
+				return "'" + value + "'";
+			if (value.IndexOf('"') < 0)
+				return "\"" + value + "\"";
+			return "concat('" + value.Replace("'", "',\"'\",'") + "')";
 		}
 		
 		/// <summary>

@@ -146,7 +146,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 					if (refIt.Count == 1)
 					{
 						// A clone is passed because the attribute check moves the navigator.
-						retVal = retVal && IsVersionAttributesPresent(refIt.Current.Clone());
+						retVal = IsVersionAttributesPresent(refIt.Current.Clone()) && retVal;
 					}
 					else // duplicate found
 					{

@@ -15,7 +15,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 			// Method names are compared case-sensitively, so "post" is reported as unsupported.
 			string[] supportedMethods = { "POST", "GET" };
 
-			XmlNodeList entryPoints = Context.MetaInfo.DocumentElement.SelectNodes("/*/sa:service/sa:presentation/sa:entry-points/sa:entry", NsManager);
+			XmlNodeList entryPoints = Context.MetaInfo.DocumentElement.SelectNodes("/*//sa:service/sa:presentation/sa:entry-points/sa:entry", NsManager);
 			if (entryPoints.Count == 0)
 				return;
 
@@ -100,9 +100,8 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 
 		private bool IsSettingDeclared(XmlNode settingsHolder, string settingName)
 		{
-			// The "//" path searches from the document root, not from this holder, so any setting
-			// with this id anywhere in the document matches.
-			foreach (XmlNode n in settingsHolder.SelectNodes("//sa:setting", NsManager))
+			// Only settings inside this holder match.
+			foreach (XmlNode n in settingsHolder.SelectNodes(".//sa:setting", NsManager))
 			{
 				XmlNode idAttr = n.Attributes.GetNamedItem("id");
 				if (idAttr != null && idAttr.InnerXml.Equals(settingName))

@@ -63,13 +63,13 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1 {
 				// Validate value-of-setting attribute
 				if ( GetSettingAttributeValue(settingNode, "value-of-setting", ref sValueOfSetting) ) {
 					// First the same service is searched for a setting that is not itself a
-					// reference. If none is found, the global settings are searched.
+					// reference. If none is found, the global settings are searched the same way.
 					XPathNodeIterator referenceSettingNodes = settingNode.Select(
-						@"ancestor::sa:service/sa:settings//sa:setting[@id='" + sValueOfSetting + @"' and not(@value-of-setting)]", NsManager
+						@"ancestor::sa:service/sa:settings//sa:setting[@id=" + XPathLiteral(sValueOfSetting) + @" and not(@value-of-setting)]", NsManager
 					);
 					referenceSettingNodes = referenceSettingNodes.Count == 0
-										? Context.AppMeta.Select("/sa:application/sa:global-settings//sa:setting[@id='"
-										                         + sValueOfSetting + @"']", NsManager)
+										? Context.AppMeta.Select("/sa:application/sa:global-settings//sa:setting[@id="
+										                         + XPathLiteral(sValueOfSetting) + @" and not(@value-of-setting)]", NsManager)
 										: referenceSettingNodes;
 
 					if ( referenceSettingNodes.Count == 0 ) {

@@ -69,13 +69,13 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
                                     });
             // The url-mapping node is optional; its children are only checked when it is present.
             tests.Children.Add(new NodeChildrenCheck(Context) {
-                                    Xpath2Check = @"/sa:application/sa:service/sa:provision/sa:url-mapping",
+                                    Xpath2Check = @"/sa:application//sa:service/sa:provision/sa:url-mapping",
                                     IsNodeRequired = false,
                                     ChildrenChecks =
                                                     {
                                                         new NodeSetUriCheck(Context)
                                                             {
-                                                                Criteria = new ValidationCriteria("3.1.1.4", "Vendor homepage", ValidationLevel.Silver),
+                                                                Criteria = new ValidationCriteria("3.1.1.5", "Default installation prefix", ValidationLevel.Silver),
                                                                 Xpath2Check = "sa:default-prefix",
                                                                 TheRuleStatement = "For the Silver certification level package metadata must contain default prefix for installation on domain.",
                                                                 UriKindShouldBe = UriKind.Relative

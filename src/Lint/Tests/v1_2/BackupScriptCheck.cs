@@ -24,8 +24,8 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
 				if (scriptIt.Count > 0)
 				{
 					// One backup script in any top-level service satisfies the check; the message
-					// is logged only when none is found, or when there are no top-level services
-					// at all.
+					// is logged only when none is found. A package with no top-level provision is
+					// not reported, as in ResourceScriptCheck.
 					return;
 				}
 			}

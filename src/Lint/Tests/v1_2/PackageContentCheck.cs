@@ -55,9 +55,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
                     !se.IsFile)
                     continue;
 
-                // The file name is spliced into the XPath literal, so a name containing a double
-                // quote makes the expression invalid.
-                XPathNodeIterator fileDescriptors = nav.Select("/sa:files/sa:file[@name=\"" + se.Name + "\"]", NsManager);
+                XPathNodeIterator fileDescriptors = nav.Select("/sa:files/sa:file[@name=" + XPathLiteral(se.Name) + "]", NsManager);
 
                 if (fileDescriptors.Count == 0)
                 {
@@ -107,8 +105,9 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
 
             SHA256 hasher = new SHA256Managed();
 
-            Stream fileStream = Context.Storage.GetFileInputStream(fileEntry.Name);
-            byte[] computedHash = hasher.ComputeHash(fileStream);
+            byte[] computedHash;
+            using (Stream fileStream = Context.Storage.GetFileInputStream(fileEntry.Name))
+                computedHash = hasher.ComputeHash(fileStream);
             // Yields 64 lowercase hex characters for a 32-byte SHA-256 digest.
             string theHash = BytesToHexString(computedHash);
 

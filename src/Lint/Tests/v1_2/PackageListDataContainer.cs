@@ -74,11 +74,13 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
             {
                 using (Stream fileStream = _context.Storage.GetFileInputStream(listEntry.Name))
                 {
-                    _packageListDocument = new XmlDocument();
+                    // The field is set only once the load succeeds.
+                    var document = new XmlDocument();
                     // Whitespace is kept because signature verification digests the document text
                     // as written.
-                    _packageListDocument.PreserveWhitespace = true;
-                    _packageListDocument.Load(fileStream);
+                    document.PreserveWhitespace = true;
+                    document.Load(fileStream);
+                    _packageListDocument = document;
                 }
             }
             catch (System.Text.DecoderFallbackException e)

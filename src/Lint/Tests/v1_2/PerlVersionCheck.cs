@@ -132,7 +132,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
                     // Count is the total of matches, so a repeat is reported at the second version
                     // element.
                     if (onNodes.Count == 1)
-                        isGood = isGood && IsVersionAttributesPresent(onNodes.Current.Clone());
+                        isGood = IsVersionAttributesPresent(onNodes.Current.Clone()) && isGood;
                     else
                     {
                         onNodes.MoveNext();

@@ -41,8 +41,9 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
         private void CheckSettingDefaultValue(XPathNavigator settingNode)
         {
             // A failed MoveToAttribute leaves the navigator in place; a successful one returns
-            // immediately.
-            if (settingNode.MoveToAttribute("optional", string.Empty) ||
+            // immediately. A setting is optional only when its optional attribute is true.
+            string optional = settingNode.GetAttribute("optional", string.Empty);
+            if (optional == "true" || optional == "1" ||
                 settingNode.MoveToAttribute("class", string.Empty) ||
                 settingNode.MoveToAttribute("value-of-setting", string.Empty) ||
                 settingNode.MoveToAttribute("generate", string.Empty))

@@ -67,18 +67,18 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
                 // A reference first resolves within the enclosing service, among settings that do
                 // not themselves reference another.
                 XPathNodeIterator onNodes =
-                    settingNode.Select("ancestor::sa:service/sa:settings//sa:setting[@id='"
-                        + refValue + "' and not(@value-of-setting)]", NsManager);
+                    settingNode.Select("ancestor::sa:service/sa:settings//sa:setting[@id="
+                        + XPathLiteral(refValue) + " and not(@value-of-setting)]", NsManager);
 
                 // Global settings are searched only when the service gives no match.
-                onNodes = onNodes.Count == 0 ? Context.AppMeta.Select("/sa:application/sa:global-settings//sa:setting[@id='"
-                        + refValue + "']", NsManager) : onNodes;
+                onNodes = onNodes.Count == 0 ? Context.AppMeta.Select("/sa:application/sa:global-settings//sa:setting[@id="
+                        + XPathLiteral(refValue) + " and not(@value-of-setting)]", NsManager) : onNodes;
 
                 if (onNodes.Count == 0)
                 {
                     IXmlLineInfo lineInfo = settingNode as IXmlLineInfo;
 
-                    // A reference naming its own id fails the service lookup through the
+                    // A reference naming its own id fails both lookups through the
                     // not(@value-of-setting) filter and is reported as a self-reference.
                     if (refValue == settingId)
                         LogMessage(ValidationMessage.SelfReferenceSetting(

@@ -483,7 +483,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
             // selected here. Each one must have installed-size and a relative default-prefix.
             var urlMappings = new NodeChildrenCheck(Context) {
                 Xpath2Check =
-                        "/sa:application/sa:service/sa:provision/sa:url-mapping",
+                        "/sa:application//sa:service/sa:provision/sa:url-mapping",
                         
                 IsNodeRequired = false,
             };
