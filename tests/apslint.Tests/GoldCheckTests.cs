@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -80,10 +79,7 @@ namespace Elratix.Aps.Tools.Tests
 		public void ChildChecksRunAgain()
 		{
 			string folder = Folder("empty-summary", Files(Meta12.Replace("<summary>Main service.</summary>", "<summary/>")));
-			TextWriter console = Console.Out;
-			var output = new StringWriter();
-			Console.SetOut(output);
-			try
+			string output = Capture(() =>
 			{
 				using (ValidationContext context = new FileSystemContextBuilder(folder, Path.Combine(folder, "APP-META.xml")).BuildContext())
 				{
@@ -95,14 +91,10 @@ namespace Elratix.Aps.Tools.Tests
 					check.Run();
 					check.Run();
 				}
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
+			});
 
-			Assert.Equal(2, Regex.Matches(output.ToString(), "Error aps021: Element /application/service/presentation/summary").Count);
-			Assert.DoesNotContain("aps020", output.ToString());
+			Assert.Equal(2, Regex.Matches(output, "Error aps021: Element /application/service/presentation/summary").Count);
+			Assert.DoesNotContain("aps020", output);
 		}
 	}
 }

@@ -218,13 +218,23 @@ namespace Elratix.Aps.Tools.Tests
 		/// </summary>
 		protected static Result Run(params string[] args)
 		{
+			int code = 0;
+			string output = Capture(() => code = (int) new Program().Run(args));
+			return new Result(code, output);
+		}
+
+		/// <summary>
+		/// Runs <paramref name="action"/> and returns everything it printed.
+		/// </summary>
+		protected static string Capture(Action action)
+		{
 			TextWriter console = Console.Out;
 			var output = new StringWriter();
 			Console.SetOut(output);
 			try
 			{
-				int code = (int) new Program().Run(args);
-				return new Result(code, output.ToString());
+				action();
+				return output.ToString();
 			}
 			finally
 			{

@@ -26,7 +26,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
 
         /// <summary>
         /// The node argument is ignored. Children run against the whole document, under the parent
-        /// XPath, so they run once a Run, for the first matched node.
+        /// XPath, so they run once per Run, for the first matched node.
         /// </summary>
         protected override void CheckNode(System.Xml.XPath.XPathNavigator node)
         {
