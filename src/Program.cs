@@ -150,8 +150,7 @@ namespace Elratix.Aps.Tools
       ValidationEngine engine = GetEngine(_settings);
       try
       {
-        // true maps to 0 (Ok) and false maps to 1 (PackageError).
-        var result = (ExitCode) (engine.Validate() ? 0 : 1);
+        var result = engine.Validate() ? ExitCode.Ok : ExitCode.PackageError;
 
         // The report is written only after validation, and it is written even when validation
         // failed.

@@ -127,9 +127,7 @@ namespace Elratix.Aps.Tools
         try
         {
           // Enum.Parse also accepts numeric strings such as "1", so numbers pass as well as names.
-          var level = (ValidationLevel) Enum.Parse(typeof (ValidationLevel), value, true);
-
-          ValidationLevel = level;
+          ValidationLevel = (ValidationLevel) Enum.Parse(typeof (ValidationLevel), value, true);
         }
         catch (ArgumentException e)
         {

@@ -94,7 +94,7 @@ namespace Elratix.Aps.Tools.Lint
 			string documentNamespace = info.DocumentElement.NamespaceURI;
 			// The namespace alone can only ever imply 1.0.
 			if (documentNamespace.Equals(APS_NS, StringComparison.OrdinalIgnoreCase))
-				return new PackageFormatVersion(new Version(1,0));
+				return PackageFormatVersion.v1_0;
 			// Unknown when there is neither a usable attribute nor a matching namespace.
 			return PackageFormatVersion.Unknown;
 		}

@@ -56,9 +56,9 @@ namespace Elratix.Aps.Tools.Lint
 			{
 				throw new ArgumentException("Incorret version string format. Expected format: NN.NN", e);
 			}
-			// Only exactly 1.0 and 1.1 are accepted. "1.0.0" does not equal Version(1, 0), so it
-			// and 1.2 raise LintException.
-			if (version.Equals(new Version(1, 0)) || version.Equals(new Version(1, 1)))
+			// Only exactly 1.0 and 1.1 are accepted. "1.0.0" does not equal v1_0, so it and 1.2
+			// raise LintException.
+			if (version.Equals(v1_0.Value) || version.Equals(v1_1.Value))
 				return new PackageFormatVersion(version);
 			throw new LintException("Unsupported package format version.");
 		}

@@ -39,12 +39,11 @@ namespace Elratix.Aps.Tools.Lint.Report
 			
 			// Writes one "validation" element per level, skipping Guess, in the order the enum
 			// declares them.
-			foreach(int level in Enum.GetValues(typeof(ValidationLevel)))
+			foreach(ValidationLevel level in Enum.GetValues(typeof(ValidationLevel)))
 			{
-				ValidationLevel validLevel = (ValidationLevel)level;
-				if( validLevel == ValidationLevel.Guess)
+				if( level == ValidationLevel.Guess)
 					continue;
-				WriteLevelStatus(writer, validLevel);	
+				WriteLevelStatus(writer, level);	
 			}
 
 			writer.WriteEndElement();

@@ -118,7 +118,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
                     switch (name)
                     {
                         case "min":
-                            min = (long)navigator.ValueAsLong;
+                            min = navigator.ValueAsLong;
                             break;
                         case "max":
                             max = navigator.ValueAsLong;
@@ -167,7 +167,7 @@ namespace Elratix.Aps.Tools.Lint.Tests
                     switch (name)
                     {
                         case "min":
-                            min = (double)navigator.ValueAsDouble;
+                            min = navigator.ValueAsDouble;
                             break;
                         case "max":
                             max = navigator.ValueAsDouble;
