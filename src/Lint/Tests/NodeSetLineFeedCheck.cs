@@ -21,10 +21,10 @@ namespace Elratix.Aps.Tools.Lint.Tests
 		private void CheckLineFeedChars(System.Xml.XPath.XPathNavigator node) 
 		{
             string s = node.Value ?? string.Empty;
-		    char[] goodLocation = {'\r', '\n'};
+		    char[] lineFeedChars = {'\r', '\n'};
 
 			// Any CR or LF anywhere in the text is reported.
-			if (s.IndexOfAny(goodLocation) >= 0)
+			if (s.IndexOfAny(lineFeedChars) >= 0)
 			{
 			    IXmlLineInfo info = node as IXmlLineInfo;
                 LogMessage(ValidationMessage.LineFeedCharsDetected(GetFullPath(node), TheRuleStatement, info, GetElementXPath(node)));

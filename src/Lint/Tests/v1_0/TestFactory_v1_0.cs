@@ -38,11 +38,9 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_0
 			result.Children.Add(new SchemaCheck(Context, PackageFormatVersion.v1_0));
 			result.Children.Add(new ConfigScript(Context));
 			result.Children.Add(new UrlMappingCheck(Context));
-			// Despite the variable name, this categories check belongs to the Basic set, not
-			// Silver.
-			CategoriesCheck categoriesCheckSilver = new CategoriesCheck(Context);
-			categoriesCheckSilver.Xpath2Check = "/sa:application/sa:categories";
-			result.Children.Add(categoriesCheckSilver);
+			CategoriesCheck categoriesCheck = new CategoriesCheck(Context);
+			categoriesCheck.Xpath2Check = "/sa:application/sa:categories";
+			result.Children.Add(categoriesCheck);
 
 			return result;
 		}

@@ -24,8 +24,8 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_1
 				// The key is a full qualified path from the root, so this finds a sibling instance
 				// of the same element without xml:lang.
 				string qName = string.Format("{0}[not(@xml:lang)]", node.Key);
-				XPathNavigator localizedNode = Context.AppMeta.SelectSingleNode(qName, NsManager);
-				if (localizedNode == null)
+				XPathNavigator neutralNode = Context.AppMeta.SelectSingleNode(qName, NsManager);
+				if (neutralNode == null)
 				{
 					IXmlLineInfo lineInfo = node.Value as IXmlLineInfo;
 					LogMessage(ValidationMessage.MissedLanguageNeutralElement(node.Key, TheRuleStatement, lineInfo, GetElementXPath(node.Value)));

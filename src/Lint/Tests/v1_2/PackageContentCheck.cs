@@ -93,13 +93,13 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
             StorageEntry fileEntry, XPathNodeIterator fileDescriptor)
         {
             string hash = fileDescriptor.Current.GetAttribute("sha256", string.Empty);
-            XPathNavigator fileAttrPath = fileDescriptor.Current.Clone();
+            XPathNavigator fileNode = fileDescriptor.Current.Clone();
 
             if (string.IsNullOrEmpty(hash))
             {
-                IXmlLineInfo lineInfo = fileAttrPath as IXmlLineInfo;
+                IXmlLineInfo lineInfo = fileNode as IXmlLineInfo;
                 LogMessage(ValidationMessage.MissingAttribute(
-                    "sha256", "file", string.Empty, lineInfo, GetElementXPath(fileAttrPath)));
+                    "sha256", "file", string.Empty, lineInfo, GetElementXPath(fileNode)));
                 return;
             }
 
@@ -114,23 +114,23 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
             // Ordinal, case-sensitive comparison: an uppercase hex attribute counts as a mismatch.
             if (!hash.Equals(theHash))
             {
-                IXmlLineInfo lineInfo = fileAttrPath as IXmlLineInfo;
+                IXmlLineInfo lineInfo = fileNode as IXmlLineInfo;
                 LogMessage(ValidationMessage.UnmatchedFileHashInAppList(
-                        lineInfo, fileEntry.Name, GetElementXPath(fileAttrPath)));
+                        lineInfo, fileEntry.Name, GetElementXPath(fileNode)));
             }
         }
 
         private void ValidateZipEntrySize(
             StorageEntry fileEntry, XPathNodeIterator fileDescriptor)
         {
-            XPathNavigator fileAttrPath = fileDescriptor.Current;
-            IXmlLineInfo lineInfo = fileAttrPath as IXmlLineInfo;
+            XPathNavigator fileNode = fileDescriptor.Current;
+            IXmlLineInfo lineInfo = fileNode as IXmlLineInfo;
             string size = fileDescriptor.Current.GetAttribute("size", string.Empty);
 
             if (string.IsNullOrEmpty(size))
             {
                 LogMessage(ValidationMessage.MissingAttribute(
-                    "size", "file", string.Empty, lineInfo, GetElementXPath(fileAttrPath)));
+                    "size", "file", string.Empty, lineInfo, GetElementXPath(fileNode)));
                 return;
             }
 
@@ -148,14 +148,14 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
             if (sizeVal < 0)
             {
                 LogMessage(ValidationMessage.InvalidAttributeValue(
-                    "size", "file", string.Empty, lineInfo, GetElementXPath(fileAttrPath)));
+                    "size", "file", string.Empty, lineInfo, GetElementXPath(fileNode)));
                 return;
             }
 
             if (fileEntry.Size != sizeVal)
             {
                 LogMessage(ValidationMessage.UnmatchedFileSizeInAppList(
-                    lineInfo, fileEntry.Name, GetElementXPath(fileAttrPath)));
+                    lineInfo, fileEntry.Name, GetElementXPath(fileNode)));
                 return;
             }
         }

@@ -23,16 +23,16 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
 
         public override void Run()
         {
-            // The id element must exist, since onNodes is dereferenced without a null check.
-            XPathNavigator onNodes = Context.AppMeta.SelectSingleNode(
+            // The id element must exist, since idNode is dereferenced without a null check.
+            XPathNavigator idNode = Context.AppMeta.SelectSingleNode(
                 "/sa:application/sa:id", NsManager);
 
             if (!Uri.IsWellFormedUriString(
-                    onNodes.ToString().Trim(), UriKind.RelativeOrAbsolute))
+                    idNode.ToString().Trim(), UriKind.RelativeOrAbsolute))
             {
-                IXmlLineInfo lineInfo = onNodes as IXmlLineInfo;
+                IXmlLineInfo lineInfo = idNode as IXmlLineInfo;
                 LogMessage(ValidationMessage.MalformedPackageId(
-                    lineInfo, GetElementXPath(onNodes)));
+                    lineInfo, GetElementXPath(idNode)));
             }
         }
 

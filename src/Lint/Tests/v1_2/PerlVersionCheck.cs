@@ -64,10 +64,10 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
 
         private void CheckServiceNode(XPathNavigator node)
         {
-            XPathNodeIterator onNodes = node.Select(ELEMENT_TO_CHECK, NsManager);
+            XPathNodeIterator versionNodes = node.Select(ELEMENT_TO_CHECK, NsManager);
             XPathNavigator svcNode = node.Clone();
 
-            switch (onNodes.Count)
+            switch (versionNodes.Count)
             {
                 case 0:
                     // An absent direct version is acceptable when every choice branch declares
@@ -93,20 +93,20 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
                     break;
 
                 case 1:
-                    onNodes.MoveNext();
-                    IsVersionAttributesPresent(onNodes.Current);
+                    versionNodes.MoveNext();
+                    IsVersionAttributesPresent(versionNodes.Current);
                     break;
 
                 // Two MoveNext calls land on the second declaration, which is the one reported.
                 default:
                     for (int i = 0; i < 2; i++)
-                        onNodes.MoveNext();
+                        versionNodes.MoveNext();
 
-                    XPathNavigator thirdNode = onNodes.Current;
-                    IXmlLineInfo info = thirdNode as IXmlLineInfo;
+                    XPathNavigator duplicate = versionNodes.Current;
+                    IXmlLineInfo info = duplicate as IXmlLineInfo;
 
                     LogMessage(ValidationMessage.DuplicatedDeclaration(
-                        CutDefaultPrefix(ELEMENT_TO_CHECK), info, GetElementXPath(thirdNode)));
+                        CutDefaultPrefix(ELEMENT_TO_CHECK), info, GetElementXPath(duplicate)));
                     break;
             }
         }
@@ -124,23 +124,23 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
 
             while (choiceNodes.MoveNext())
             {
-                XPathNodeIterator onNodes = 
+                XPathNodeIterator versionNodes = 
                     choiceNodes.Current.SelectChildren("version", NsManager.LookupNamespace("perl"));
 
-                if (onNodes.MoveNext())
+                if (versionNodes.MoveNext())
                 {
                     // Count is the total of matches, so a repeat is reported at the second version
                     // element.
-                    if (onNodes.Count == 1)
-                        isGood = IsVersionAttributesPresent(onNodes.Current.Clone()) && isGood;
+                    if (versionNodes.Count == 1)
+                        isGood = IsVersionAttributesPresent(versionNodes.Current.Clone()) && isGood;
                     else
                     {
-                        onNodes.MoveNext();
-                        IXmlLineInfo lineInfo = onNodes.Current as IXmlLineInfo;
+                        versionNodes.MoveNext();
+                        IXmlLineInfo lineInfo = versionNodes.Current as IXmlLineInfo;
 
                         LogMessage(ValidationMessage.DuplicatedDeclaration(
                             CutDefaultPrefix("sa:requirements/sa:choice/sa:requirements"),
-                            lineInfo, GetElementXPath(onNodes.Current)));
+                            lineInfo, GetElementXPath(versionNodes.Current)));
                         isGood = false;
                     }
                 }

@@ -70,7 +70,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
             // Parent node set: every redirect mapping at any depth of a service's url-mapping
             // tree. Each redirect is then required to have an absolute href. IsNodeRequired is
             // false, so a package with no redirects passes.
-            var siteRootNodes = new NodeChildrenCheck(Context) {
+            var redirectMappings = new NodeChildrenCheck(Context) {
                 Xpath2Check = "/sa:application//sa:service/sa:provision/descendant-or-self::sa:url-mapping" +
                               "//sa:mapping[@virtual='redirect']",
 
@@ -79,7 +79,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
 
             // The XPath is relative and is evaluated against each redirect mapping selected by the
             // parent check, not against the document root.
-            var siteRootHrefNodeCheck = new NodeSetUriCheck(Context) {
+            var redirectHrefCheck = new NodeSetUriCheck(Context) {
                 Xpath2Check = "sa:href",
 
                 TheRuleStatement =
@@ -88,9 +88,9 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
                 UriKindShouldBe = UriKind.Absolute
             };
 
-            siteRootNodes.ChildrenChecks.Add(siteRootHrefNodeCheck);
+            redirectMappings.ChildrenChecks.Add(redirectHrefCheck);
 
-            container.Children.Add(siteRootNodes);
+            container.Children.Add(redirectMappings);
             
 
             var category = new CategoriesCheck(Context) {
@@ -465,7 +465,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
 
             container.Children.Add(applicationIconTest);
 
-            var hasChangelog = new v1_0.ChangeLogCheck(Context) {
+            var changelogCheck = new v1_0.ChangeLogCheck(Context) {
                 Criteria = new ValidationCriteria("3.2.6",
                     "Change log for current version",
                     ValidationLevel.Silver),
@@ -477,7 +477,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
                     "version of an application.",
             };
 
-            container.Children.Add(hasChangelog);
+            container.Children.Add(changelogCheck);
 
             // Only url-mapping elements that are direct children of a service's provision are
             // selected here. Each one must have installed-size and a relative default-prefix.
@@ -520,7 +520,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
 
             // Xpath2Check and AlternateXpath2Check are given the same XPath, so both look at
             // service level licenses.
-            var service_app_license_difference = new v1_1.LicenseCheck(Context) {
+            var licenseCheck = new v1_1.LicenseCheck(Context) {
                 Criteria = new ValidationCriteria("3.3.1", "EULA",
                     ValidationLevel.Silver),
 
@@ -533,7 +533,7 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2 {
                     "to end users.",
             };
 
-            container.Children.Add(service_app_license_difference);
+            container.Children.Add(licenseCheck);
 
             var phpVersion = new v1_1.PhpVersionCheck(Context) {
                 Criteria = new ValidationCriteria("3.4.2", "Requirements for PHP applications",
