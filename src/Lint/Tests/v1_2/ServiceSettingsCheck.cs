@@ -22,12 +22,12 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
         #region public methods
         public override void Run()
         {
-            XmlNodeList onNodes =
+            XmlNodeList groupNameNodes =
                 Context.MetaInfo.DocumentElement.SelectNodes(
                     "//sa:service/sa:settings//sa:group/sa:name[@class='type']", NsManager);
 
             // At most one settings group name may use class "type" across all services.
-            if (onNodes.Count > 1)
+            if (groupNameNodes.Count > 1)
                 LogMessage(ValidationMessage.Error(
                     "Multiple declarations of setting group name with @class=\"type\" are not allowed."));
 
@@ -66,15 +66,15 @@ namespace Elratix.Aps.Tools.Lint.Tests.v1_2
             {
                 // A reference first resolves within the enclosing service, among settings that do
                 // not themselves reference another.
-                XPathNodeIterator onNodes =
+                XPathNodeIterator referenceSettingNodes =
                     settingNode.Select("ancestor::sa:service/sa:settings//sa:setting[@id="
                         + XPathLiteral(refValue) + " and not(@value-of-setting)]", NsManager);
 
                 // Global settings are searched only when the service gives no match.
-                onNodes = onNodes.Count == 0 ? Context.AppMeta.Select("/sa:application/sa:global-settings//sa:setting[@id="
-                        + XPathLiteral(refValue) + " and not(@value-of-setting)]", NsManager) : onNodes;
+                referenceSettingNodes = referenceSettingNodes.Count == 0 ? Context.AppMeta.Select("/sa:application/sa:global-settings//sa:setting[@id="
+                        + XPathLiteral(refValue) + " and not(@value-of-setting)]", NsManager) : referenceSettingNodes;
 
-                if (onNodes.Count == 0)
+                if (referenceSettingNodes.Count == 0)
                 {
                     IXmlLineInfo lineInfo = settingNode as IXmlLineInfo;
 
